@@ -1,0 +1,4 @@
+public class EditorHost : Host
+{
+    public override void Print() { }
+}
