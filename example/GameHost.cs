@@ -149,7 +149,7 @@ public class GameHost : Host
             List<Vector2> tiles = new List<Vector2>();
             foreach (Transform t in block.transform) tiles.Add(new Vector2((float)Math.Round(t.localPosition.x / 1.285f), (float)Math.Round(t.localPosition.y / 1.285f)));
             bool dimmed = block.transform.GetChild(0).GetComponent<SpriteRenderer>().color.a < 0.5f;
-            titles.Add("[" + i + "] " + block.name.Replace("(Clone)", "") + (dimmed ? " (dimmed: fits nowhere)" : ""));
+            titles.Add("[" + i + "] " + block.name.Replace("(Clone)", "") + (dimmed ? " (dimmed)" : ""));
             int minX = (int)tiles.Min(t => t.x), maxX = (int)tiles.Max(t => t.x), minY = (int)tiles.Min(t => t.y), maxY = (int)tiles.Max(t => t.y);
             List<string> rows = new List<string>();
             for (int y = maxY; y >= minY; y--)

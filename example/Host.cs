@@ -38,7 +38,7 @@ public abstract class Host
             case "click":
                 Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
                 Run(Settle);
-                Print();
+                if (!Quit) Print();
                 return true;
             case "wait":
                 Run(float.Parse(words[1], CultureInfo.InvariantCulture));
