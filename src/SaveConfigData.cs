@@ -110,8 +110,7 @@ public class SaveConfigData : MonoBehaviour
     public void SaveConfig()
     {
         SpawnManager.Level[] listLevel = GetComponent<SpawnManager>().levelConfig;
-        // Builds the JSON by hand. A level with no Rule3Config entries never closes its "[", and
-        // an empty levels array never closes the object.
+        // Builds the JSON by hand. Each array is closed after its loop, so empty lists stay valid.
         string str = "{\"levels\":[";
         for (int i = 0; i < listLevel.Length; i++)
         {
@@ -127,18 +126,20 @@ public class SaveConfigData : MonoBehaviour
                 }
                 else
                 {
-                    str += "}]";
+                    str += "}";
                 }
             }
+            str += "]";
             if (i < listLevel.Length - 1)
             {
                 str += "},";
             }
             else
             {
-                str += "}]}";
+                str += "}";
             }
         }
+        str += "]}";
         // Writes under Application.dataPath, not into Resources, so LoadConfig does not read these
         // files back.
         File.WriteAllText(Application.dataPath + "/" + "RuleConfig.json", str);
@@ -154,9 +155,10 @@ public class SaveConfigData : MonoBehaviour
             }
             else
             {
-                str1 += "}]}";
+                str1 += "}";
             }
         }
+        str1 += "]}";
         File.WriteAllText(Application.dataPath + "/" + "RoadMap.json", str1);
     }
 }

@@ -215,7 +215,7 @@ public class SpawnManager : MonoBehaviour
             _id = Random.Range(0, BlockArray.Length);
         }  
         
-        return _id;
+        return Rute01_Checking(_id);
     } 
 
     int Rute01_Checking(int _id)

@@ -322,6 +322,7 @@ public class UIManager : MonoBehaviour
 
     public void HideGate(int _gateNum)
     {
+        gate_Effects[_gateNum].SetActive(false);
     }
 
     //----------------- For Game Over UI -------------------//
