@@ -91,8 +91,7 @@ public abstract class Host
         if (type == typeof(string)) return argument;
         if (type == typeof(GameObject) || type == typeof(Transform))
         {
-            GameObject go = PlayerLoop.Objects.FirstOrDefault(o => o.name == argument && o.activeInHierarchy)
-                ?? PlayerLoop.Objects.FirstOrDefault(o => o.name == argument);
+            GameObject go = PlayerLoop.Objects.FirstOrDefault(o => o.name == argument);
             if (go == null) throw new ArgumentException("no scene object named " + argument);
             return type == typeof(GameObject) ? (object)go : go.transform;
         }

@@ -13,6 +13,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     readonly TextWriter console = Console.Out;
+    readonly string directory = Directory.GetCurrentDirectory();
     readonly StringWriter output = new StringWriter();
     protected readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
 
@@ -25,6 +26,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        Directory.SetCurrentDirectory(directory);
         File.Delete(prefsFile);
     }
 
