@@ -72,7 +72,5 @@ namespace SimpleJSON
             double v;
             return d != null && double.TryParse(d.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? (int)v : 0;
         }
-
-        public override string ToString() { return element.ValueKind == JsonValueKind.Undefined ? "" : element.GetRawText(); }
     }
 }

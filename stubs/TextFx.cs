@@ -1,13 +1,11 @@
-// Stand-in for TextFx: TextFxUGUI is a UI Text whose AnimationManager.PlayAnimation only records that the effect was asked for.
+// Stand-in for TextFx: TextFxUGUI is a UI Text whose AnimationManager.PlayAnimation plays nothing.
 using UnityEngine.UI;
 
 namespace TextFx
 {
     public class TextFxAnimationManager
     {
-        public int playCount { get; private set; }
-
-        public void PlayAnimation(float delayOverride, int animationIndex) { playCount++; }
+        public void PlayAnimation(float delayOverride, int animationIndex) { }
     }
 
     public class TextFxUGUI : Text

@@ -34,7 +34,6 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object other) { return ReferenceEquals(this, other); }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name; }
@@ -48,20 +47,8 @@ namespace UnityEngine
             return copy.components[source.components.IndexOf(original as Component)] as T;
         }
 
-        public static void Destroy(Object obj) { DestroyImmediate(obj); }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            GameObject go = obj as GameObject;
-            if (go != null) PlayerLoop.DestroyObject(go);
-            else if (obj is Component && !obj.destroyed)
-            {
-                Component c = (Component)obj;
-                PlayerLoop.Send(c, "OnDestroy");
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-            }
-        }
+        /// <summary>Destroys a GameObject with its children; OnDestroy goes to their awoken scripts.</summary>
+        public static void DestroyImmediate(Object obj) { PlayerLoop.DestroyObject((GameObject)obj); }
     }
 
     public sealed class GameObject : Object
@@ -69,8 +56,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
         readonly Transform _transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -163,7 +148,7 @@ namespace UnityEngine
             set { m_LocalPosition = _parent == null ? value : Div(value - _parent.position, _parent.lossyScale); }
         }
 
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
+        public Transform parent { get { return _parent; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
