@@ -46,10 +46,11 @@ public class GameScene
         GameManager.instance = null;
 
         GameObject prefabs = Make("Prefabs", null, 0, 0, false);
-        GameObject cameraStart = Make("CameraStartPos", null, 4.48f, 22.5f);
-        GameObject cameraEnd = Make("CameraEndPos", null, 4.48f, 2.5f);
-        cameraStart.transform.position = new Vector3(4.48f, 22.5f, -10f);
-        cameraEnd.transform.position = new Vector3(4.48f, 2.5f, -10f);
+        // The board's cells span x 0 to 8.96 and y -1 to 7.96: the camera ends centred over it.
+        GameObject cameraStart = Make("CameraStartPos", null, 4.48f, 23.48f);
+        GameObject cameraEnd = Make("CameraEndPos", null, 4.48f, 3.48f);
+        cameraStart.transform.position = new Vector3(4.48f, 23.48f, -10f);
+        cameraEnd.transform.position = new Vector3(4.48f, 3.48f, -10f);
         GameObject cam = Make("Main Camera", null, 0, 0);
         cam.transform.position = cameraStart.transform.position;
         s.camera = cam.AddComponent<Camera>();

@@ -37,9 +37,9 @@ public class PlayTests : GameTest
         string screens = Output();
 
         Assert.Contains("Loading 75%", screens);
-        Assert.Contains("Camera at (4.48, 4.51)", screens);
+        Assert.Contains("Camera at (4.48, 5.49)", screens);
         string last = screens.Substring(screens.LastIndexOf("==="));
-        Assert.Contains("Camera at (4.48, 2.50), size 9.60", last);
+        Assert.Contains("Camera at (4.48, 3.48), size 9.60", last);
         Assert.DoesNotContain("Loading", last);
         Assert.Equal("222..222", Row(last, 0));
         Assert.Contains("[0] Square_2x2", last);
