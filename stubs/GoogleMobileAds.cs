@@ -37,7 +37,9 @@ namespace GoogleMobileAds.Api
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
+#pragma warning disable CS0067 // raised when the user taps through an ad, which the stand-in never does
         public event EventHandler<EventArgs> OnAdLeavingApplication;
+#pragma warning restore CS0067
 
         protected bool loaded;
 
