@@ -165,7 +165,7 @@ public class GameManager : MonoBehaviour
         // A zero cache window asks for fresh values on every launch. The result is handled in
         // FetchComplete, which writes it to PlayerPrefs.
         Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-        fetchTask.ContinueWith(FetchComplete);
+        fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
 
         // This reads the value saved by an earlier fetch, because the fetch started above has not
         // finished yet. A new rotation setting therefore takes effect on the next launch, and "1"
@@ -188,8 +188,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This may run off the main thread, since ContinueWith is given no scheduler. It only touches
-    /// Remote Config and PlayerPrefs.
+    /// Runs on the main thread, through the scheduler that InitConfig hands to ContinueWith, since
+    /// PlayerPrefs can only be used there.
     /// </summary>
     void FetchComplete(Task fetchTask)
     {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -40,14 +39,11 @@ namespace Firebase.RemoteConfig
     {
         static Dictionary<string, object> defaults = new Dictionary<string, object>();
         static ConfigInfo info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Pending };
-        static bool activated;
-        static int savesWhenActivated;
 
         internal static void ResetState()
         {
             defaults = new Dictionary<string, object>();
             info = new ConfigInfo { LastFetchStatus = LastFetchStatus.Pending };
-            activated = false;
         }
 
         public static ConfigInfo Info { get { return info; } }
@@ -60,7 +56,7 @@ namespace Firebase.RemoteConfig
 
         /// <summary>
         /// Completes on the next frame with Success, as a fetch over the network completes after the caller has moved
-        /// on. The frame then waits (at most 2 s) for a continuation that activates the values and saves PlayerPrefs.
+        /// on.
         /// </summary>
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
@@ -71,15 +67,12 @@ namespace Firebase.RemoteConfig
                 info.LastFetchStatus = LastFetchStatus.Success;
                 info.FetchTime = DateTime.Now;
                 source.SetResult(true);
-                SpinWait.SpinUntil(() => activated && PlayerPrefs.SaveCount > savesWhenActivated, 2000);
             });
             return source.Task;
         }
 
         public static bool ActivateFetched()
         {
-            savesWhenActivated = PlayerPrefs.SaveCount;
-            activated = true;
             Debug.Log("[RemoteConfig] fetched values activated");
             return true;
         }

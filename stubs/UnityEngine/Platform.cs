@@ -63,6 +63,11 @@ namespace UnityEngine
         public static void LogError(object message) { Console.WriteLine(message); }
     }
 
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+
     /// <summary>An orthographic camera; screen (0,0) is the bottom left of the 1080x1920 screen.</summary>
     public class Camera : Behaviour
     {
@@ -81,13 +86,13 @@ namespace UnityEngine
 
     /// <summary>
     /// Kept in a JSON file named by the PLAYERPREFS_FILE environment variable (PlayerPrefs.json next to the build
-    /// when it is unset). The file is read at start and written on Save. Safe to call from any thread.
+    /// when it is unset). The file is read at start and written on Save. As in Unity, a call from a thread other than
+    /// the player loop's throws.
     /// </summary>
     public static class PlayerPrefs
     {
         static readonly object gate = new object();
         static Dictionary<string, object> values;
-        static int saves;
 
         public static string FilePath
         {
@@ -97,8 +102,6 @@ namespace UnityEngine
                 return string.IsNullOrEmpty(path) ? Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json") : path;
             }
         }
-
-        internal static int SaveCount { get { lock (gate) return saves; } }
 
         internal static void Reload()
         {
@@ -114,8 +117,15 @@ namespace UnityEngine
             }
         }
 
+        static void MainThreadOnly(string method)
+        {
+            if (PlayerLoop.mainThread != null && PlayerLoop.mainThread != System.Threading.Thread.CurrentThread)
+                throw new UnityException(method + " can only be called from the main thread.");
+        }
+
         static T Get<T>(string key, T defaultValue)
         {
+            MainThreadOnly("Get" + typeof(T).Name);
             lock (gate)
             {
                 if (values == null) Reload();
@@ -126,6 +136,7 @@ namespace UnityEngine
 
         static void Set(string key, object value)
         {
+            MainThreadOnly("Set" + value.GetType().Name);
             lock (gate)
             {
                 if (values == null) Reload();
@@ -145,6 +156,7 @@ namespace UnityEngine
 
         public static void Save()
         {
+            MainThreadOnly("Save");
             lock (gate)
             {
                 if (values == null) Reload();
@@ -156,7 +168,6 @@ namespace UnityEngine
                 string dir = Path.GetDirectoryName(Path.GetFullPath(FilePath));
                 Directory.CreateDirectory(dir);
                 File.WriteAllText(FilePath, JsonSerializer.Serialize(doc, new JsonSerializerOptions { WriteIndented = true }));
-                saves++;
             }
         }
     }
