@@ -30,10 +30,9 @@ public class ObjectPool : MonoBehaviour
             // Copies the child named _name itself. If no child has that name, Find returns null
             // and this throws.
             GameObject temp_object = Instantiate(transform.Find(_name).gameObject);
-            temp_object.transform.localScale = Vector3.one;
-            // Scale is set before reparenting, and SetParent keeps world scale by default, so the
-            // final local scale can differ from one.
+            // Scale is set after reparenting, since SetParent keeps world scale by default.
             temp_object.transform.SetParent(transform);
+            temp_object.transform.localScale = Vector3.one;
             return temp_object;
         }
         else
@@ -65,8 +64,8 @@ public class ObjectPool : MonoBehaviour
         if (!_isExistInHierarchy)
         {
             GameObject temp_object = Instantiate(_textPool.Find(_name).gameObject);
-            temp_object.transform.localScale = Vector3.one;
             temp_object.transform.SetParent(_textPool);
+            temp_object.transform.localScale = Vector3.one;
             return temp_object;
         }
         else

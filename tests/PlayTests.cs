@@ -124,6 +124,15 @@ public class PlayTests : GameTest
         Assert.Contains("8 clear effects", screen);
         Assert.Contains("[Android] service:vibrator.vibrate(50)", screen);
         Assert.Equal("........", Row(screen, 0));
+
+        // Under a scaled pool, new copies of the clear effect still come at local scale one.
+        host.scene.pool.transform.localScale = Vector3.one * 2;
+        for (int i = 0; i < 10; i++)
+        {
+            GameObject effect = host.scene.pool.GetObject("Block_Effect_Block_3");
+            effect.SetActive(true);
+            Assert.Equal(Vector3.one, effect.transform.localScale);
+        }
     }
 
     [Fact]
