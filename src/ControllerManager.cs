@@ -121,8 +121,6 @@ public class ControllerManager : MonoBehaviour
 		// again.
 		if (listUsedBlockId.IndexOf(_numOfPosLeftToRight) < 0 && GameManager.instance.gameState == GameManager.GameState.Playing)
 		{
-			countDropBlock++;
-
 			// Change the block State.
 			pickedBlock = GameManager.instance.spawnManager.PickBlockWithId(_numOfPosLeftToRight).transform;
             // A block that is not resting on the dock, for example one still tweening back after a
@@ -132,6 +130,8 @@ public class ControllerManager : MonoBehaviour
                 pickedBlock = null;
                 return;
             }
+
+			countDropBlock++;
 
             _isOnBeginTouched = true;
 

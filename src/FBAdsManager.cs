@@ -130,8 +130,12 @@ public class FBAdsManager : MonoBehaviour
     public void LoadInterstitial()
     {
         Debug.Log("Loading interstitial ad...");
-        // Each call replaces the stored interstitial with a new one. The flag is set only when the
-        // ad reports it has loaded.
+        // Each call disposes the stored interstitial and replaces it with a new one. The flag is set
+        // only when the ad reports it has loaded.
+        if (this.interstitialAd != null)
+        {
+            this.interstitialAd.Dispose();
+        }
         var interstitialAd = new InterstitialAd(android_InterstitialId);
         // Use the InterstitialAd instance as needed.
         this.interstitialAd = interstitialAd;
@@ -189,10 +193,14 @@ public class FBAdsManager : MonoBehaviour
 
     void OnDestroy()
     {
-        // Dispose of interstitial ad when the scene is destroyed
+        // Dispose of interstitial and banner ads when the scene is destroyed
         if (interstitialAd != null)
         {
             interstitialAd.Dispose();
+        }
+        if (adView != null)
+        {
+            adView.Dispose();
         }
         Debug.Log("InterstitialAdTest was destroyed!");
     }

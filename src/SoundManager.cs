@@ -78,7 +78,8 @@ public class SoundManager : MonoBehaviour
 
     /// <summary>
     /// Muting is used instead of stopping, so the track position is kept. Missing keys default to
-    /// 1, meaning on. Turning music on calls Play again, which restarts the clip.
+    /// 1, meaning on. Play runs only when the clip is not already playing, so toggling either
+    /// setting does not restart it.
     /// </summary>
     private void InitSound()
     {
@@ -87,7 +88,10 @@ public class SoundManager : MonoBehaviour
         if (num2 == 1)
         {
             this.soundBgSource.mute = false;
-            this.soundBgSource.Play();
+            if (!this.soundBgSource.isPlaying)
+            {
+                this.soundBgSource.Play();
+            }
         }
         else
         {

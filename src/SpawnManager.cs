@@ -411,7 +411,7 @@ public class SpawnManager : MonoBehaviour
 
         _block.SetActive(false);
         _block.GetComponent<Block>().ReduceBlockOpacity(1);
-        _block.transform.localScale = Vector3.one * 0.5f;
+        _block.transform.localScale = Vector3.one * 0.35f;
         // Replaces by index, so the list must already hold entries up to _num.
         bottomBlockObjects[_num] = _block;        
 
