@@ -133,6 +133,14 @@ public class PlayTests : GameTest
             effect.SetActive(true);
             Assert.Equal(Vector3.one, effect.transform.localScale);
         }
+        // So do new copies of a praise text under a scaled text pool.
+        host.scene.ui.textUiPool.localScale = Vector3.one * 2;
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject text = host.scene.pool.GetTextUIObject("great", host.scene.ui.textUiPool);
+            text.SetActive(true);
+            Assert.Equal(Vector3.one, text.transform.localScale);
+        }
     }
 
     [Fact]
