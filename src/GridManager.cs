@@ -37,7 +37,7 @@ public class GridManager : MonoBehaviour
     /// </summary>
     public void Init()
     {
-        float num = 1f;
+        float offsetY = 1f;
         grid_Highest_Manager.transform.position = base.transform.position;
         gridMidTrans.transform.position = base.transform.position;
         gridArray = new int[column][];
@@ -54,43 +54,43 @@ public class GridManager : MonoBehaviour
         }
         // Cell sprites are scaled slightly above 1 so neighbouring cells overlap a little across
         // the gap that scaleCellSize adds.
-        float num2 = 1.055f;
+        float cellScale = 1.055f;
         for (int j = 0; j < column; j++)
         {
             for (int k = 0; k < row; k++)
             {
                 gridArray[j][k] = 0;
-                GameObject gameObject = UnityEngine.Object.Instantiate(gridPrefab);
-                gameObject.transform.SetParent(base.transform);
+                GameObject lowestCell = UnityEngine.Object.Instantiate(gridPrefab);
+                lowestCell.transform.SetParent(base.transform);
                 // Cell pitch is 1 + scaleCellSize world units, so with 0.28 column 3 sits at x =
-                // 3.84. The whole board is shifted down by num.
-                gameObject.transform.position = new Vector3((float)j + (float)j * scaleCellSize, (float)k + (float)k * scaleCellSize - num, 4f);
-                gameObject.transform.localScale = Vector3.one * num2;
-                gameObject.GetComponent<GridElement>().Id = new Vector2(j, k);
+                // 3.84. The whole board is shifted down by offsetY.
+                lowestCell.transform.position = new Vector3(j + j * scaleCellSize, k + k * scaleCellSize - offsetY, 4f);
+                lowestCell.transform.localScale = Vector3.one * cellScale;
+                lowestCell.GetComponent<GridElement>().Id = new Vector2(j, k);
                 // The delay grows toward the origin, so the fade-in sweeps from the far corner:
                 // cell (7,7) waits 0.1 s and cell (0,0) waits 0.8 s. The literal 8 assumes an 8x8
                 // board.
-                gameObject.GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (float)(8 - j + (8 - k)));
-                gameObject.SetActive(value: true);
-                grid_Lowest_LayerArray[j][k] = gameObject.GetComponent<GridElement>();
-                GameObject gameObject2 = UnityEngine.Object.Instantiate(gridPrefab);
+                lowestCell.GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (8 - j + (8 - k)));
+                lowestCell.SetActive(value: true);
+                grid_Lowest_LayerArray[j][k] = lowestCell.GetComponent<GridElement>();
+                GameObject midCell = UnityEngine.Object.Instantiate(gridPrefab);
                 // The mid-layer copy only displays a filled piece. Its GridElement is disabled so
                 // it does not act as a second board cell.
-                gameObject2.GetComponent<GridElement>().enabled = false;
-                gameObject2.transform.SetParent(gridMidTrans);
-                gameObject2.transform.position = new Vector3((float)j + (float)j * scaleCellSize, (float)k + (float)k * scaleCellSize - num, 3f);
-                gameObject2.transform.localScale = Vector3.one * num2;
-                grid_Mid_LayerArray[j][k] = gameObject2.GetComponent<SpriteRenderer>();
-                gameObject2.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
-                gameObject2.SetActive(value: false);
-                GameObject gameObject3 = UnityEngine.Object.Instantiate(gridPrefab);
-                gameObject3.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0.4f);
-                gameObject3.transform.SetParent(grid_Highest_Manager.transform);
-                gameObject3.transform.position = new Vector3((float)j + (float)j * scaleCellSize, (float)k + (float)k * scaleCellSize - num, 2f);
-                gameObject3.transform.localScale = Vector3.one * num2 * 0.95f;
-                gameObject3.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
-                gameObject3.GetComponent<GridElement>().Id = new Vector2(j, k);
-                grid_Highest_Manager.gridTransforms[j][k] = gameObject3.transform;
+                midCell.GetComponent<GridElement>().enabled = false;
+                midCell.transform.SetParent(gridMidTrans);
+                midCell.transform.position = new Vector3(j + j * scaleCellSize, k + k * scaleCellSize - offsetY, 3f);
+                midCell.transform.localScale = Vector3.one * cellScale;
+                grid_Mid_LayerArray[j][k] = midCell.GetComponent<SpriteRenderer>();
+                midCell.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
+                midCell.SetActive(value: false);
+                GameObject ghostCell = UnityEngine.Object.Instantiate(gridPrefab);
+                ghostCell.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0.4f);
+                ghostCell.transform.SetParent(grid_Highest_Manager.transform);
+                ghostCell.transform.position = new Vector3(j + j * scaleCellSize, k + k * scaleCellSize - offsetY, 2f);
+                ghostCell.transform.localScale = Vector3.one * cellScale * 0.95f;
+                ghostCell.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
+                ghostCell.GetComponent<GridElement>().Id = new Vector2(j, k);
+                grid_Highest_Manager.gridTransforms[j][k] = ghostCell.transform;
             }
         }
         LoadData();
@@ -102,18 +102,18 @@ public class GridManager : MonoBehaviour
     /// </summary>
     public void LoadData()
     {
-        string[] array = PlayerPrefs.GetString(ConstantKey.CURRENT_GAME_GRID, string.Empty).Split(',');
-        if (array.Length < column * row)
+        string[] values = PlayerPrefs.GetString(ConstantKey.CURRENT_GAME_GRID, string.Empty).Split(',');
+        if (values.Length < column * row)
         {
             return;
         }
-        int num = 0;
+        int index = 0;
         for (int i = 0; i < column; i++)
         {
             for (int j = 0; j < row; j++)
             {
-                SetGridValueAndFade(i, j, int.Parse(array[num]));
-                num++;
+                SetGridValueAndFade(i, j, int.Parse(values[index]));
+                index++;
             }
         }
     }
@@ -182,7 +182,7 @@ public class GridManager : MonoBehaviour
         {
             grid_Mid_LayerArray[_column][_row].GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
             grid_Mid_LayerArray[_column][_row].transform.localScale = Vector3.one;
-            grid_Mid_LayerArray[_column][_row].GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (float)(8 - _column + (8 - _row)));
+            grid_Mid_LayerArray[_column][_row].GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (8 - _column + (8 - _row)));
         }
         else
         {
@@ -192,38 +192,38 @@ public class GridManager : MonoBehaviour
 
     /// <summary>
     /// Returns the [column, row] pairs of every column with no zero in it. Cells collected before a
-    /// zero is met are dropped when list2 is cleared.
+    /// zero is met are dropped when lineCells is cleared.
     /// </summary>
     public List<int[]> CheckGridColumn(int[][] _grid)
     {
-        List<int[]> list = new List<int[]>();
-        List<int[]> list2 = new List<int[]>();
+        List<int[]> fullCells = new List<int[]>();
+        List<int[]> lineCells = new List<int[]>();
         for (int i = 0; i < column; i++)
         {
-            bool flag = true;
+            bool isFull = true;
             for (int j = 0; j < row; j++)
             {
                 if (_grid[i][j] == 0)
                 {
-                    flag = false;
+                    isFull = false;
                     break;
                 }
-                list2.Add(new int[2]
+                lineCells.Add(new int[2]
                 {
                     i,
                     j
                 });
             }
-            if (flag)
+            if (isFull)
             {
-                foreach (int[] item in list2)
+                foreach (int[] item in lineCells)
                 {
-                    list.Add(item);
+                    fullCells.Add(item);
                 }
             }
-            list2.Clear();
+            lineCells.Clear();
         }
-        return list;
+        return fullCells;
     }
 
     /// <summary>
@@ -231,34 +231,34 @@ public class GridManager : MonoBehaviour
     /// </summary>
     public List<int[]> CheckGridRow(int[][] _grid)
     {
-        List<int[]> list = new List<int[]>();
-        List<int[]> list2 = new List<int[]>();
+        List<int[]> fullCells = new List<int[]>();
+        List<int[]> lineCells = new List<int[]>();
         for (int i = 0; i < row; i++)
         {
-            bool flag = true;
+            bool isFull = true;
             for (int j = 0; j < column; j++)
             {
                 if (_grid[j][i] == 0)
                 {
-                    flag = false;
+                    isFull = false;
                     break;
                 }
-                list2.Add(new int[2]
+                lineCells.Add(new int[2]
                 {
                     j,
                     i
                 });
             }
-            if (flag)
+            if (isFull)
             {
-                foreach (int[] item in list2)
+                foreach (int[] item in lineCells)
                 {
-                    list.Add(item);
+                    fullCells.Add(item);
                 }
             }
-            list2.Clear();
+            lineCells.Clear();
         }
-        return list;
+        return fullCells;
     }
 
     /// <summary>
@@ -267,45 +267,45 @@ public class GridManager : MonoBehaviour
     /// </summary>
     public bool CheckAllGrid(int _spriteId, Vector3 _blockPos)
     {
-        int num = 0;
+        int score = 0;
         // These counts are cell counts, so dividing by 8 gives the number of lines. A row and a
         // column that cross share one cell, yet each still counts as a line for the bonus.
-        int num2 = CheckGridRow(gridArray).Count;
-        int num3 = CheckGridColumn(gridArray).Count;
-        List<Vector2> list = CheckGrid(gridArray);
-        if (list.Count > 0)
+        int rowCellCount = CheckGridRow(gridArray).Count;
+        int columnCellCount = CheckGridColumn(gridArray).Count;
+        List<Vector2> clearCells = CheckGrid(gridArray);
+        if (clearCells.Count > 0)
         {
             isClearEffect = true;
             GameManager.instance.soundManager.PlayCollectLineSound();
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < clearCells.Count; i++)
             {
                 bool _isLastCell = false;
-                if (i == list.Count - 1)
+                if (i == clearCells.Count - 1)
                 {
                     _isLastCell = true;
                 }
-                int from = (int)list[i].x;
-                int num4 = (int)list[i].y;
+                int cellColumn = (int)clearCells[i].x;
+                int cellRow = (int)clearCells[i].y;
                 // The logical cell is emptied at once, so later checks see it free. The sprite is
                 // only reset when the shrink tween completes.
-                gridArray[from][num4] = 0;
-                grid_Lowest_LayerArray[from][num4].IsEmpty = true;
-                num += 2;
+                gridArray[cellColumn][cellRow] = 0;
+                grid_Lowest_LayerArray[cellColumn][cellRow].IsEmpty = true;
+                score += 2;
                 // Every cleared cell takes the sprite of the piece just placed, so the burst
                 // effect matches that piece's name.
-                grid_Mid_LayerArray[from][num4].sprite = GameManager.instance.spawnManager.spriteArray[_spriteId];
-                StartCoroutine(ShowEffectAfter(grid_Mid_LayerArray[from][num4].sprite.name, grid_Mid_LayerArray[from][num4].transform.position, 0f));
-                grid_Mid_LayerArray[from][num4].transform.DOScale(Vector3.zero, 0.2f).SetEase(Ease.InBack).OnComplete(delegate
+                grid_Mid_LayerArray[cellColumn][cellRow].sprite = GameManager.instance.spawnManager.spriteArray[_spriteId];
+                StartCoroutine(ShowEffectAfter(grid_Mid_LayerArray[cellColumn][cellRow].sprite.name, grid_Mid_LayerArray[cellColumn][cellRow].transform.position, 0f));
+                grid_Mid_LayerArray[cellColumn][cellRow].transform.DOScale(Vector3.zero, 0.2f).SetEase(Ease.InBack).OnComplete(delegate
                 {
                     // Only the last cell's tween triggers the slot check, so it runs once, after
                     // the clear animation has ended.
-                    ResetCell(from, num4, _isLastCell);
+                    ResetCell(cellColumn, cellRow, _isLastCell);
                 });
             }
             // Example: two rows and one column give 16/8 + 8/8 = 3 lines, for a bonus of 40.
-            int num5 = (num2 / 8) + (num3 / 8);
-            num += CalculateBonusScore(num5);
-            GameManager.instance.AddScore(num, _blockPos);
+            int lineCount = (rowCellCount / 8) + (columnCellCount / 8);
+            score += CalculateBonusScore(lineCount);
+            GameManager.instance.AddScore(score, _blockPos);
             if (GameManager.instance.isTutorial)
             {
                 if (GameManager.instance.currentTutnum == 1)
@@ -324,7 +324,7 @@ public class GridManager : MonoBehaviour
                 PlayerPrefs.Save();
                 StartCoroutine(GameManager.instance.NextTutorial(1.5f));
             }
-            list.Clear();
+            clearCells.Clear();
             return true;
         }
         return false;
@@ -341,62 +341,62 @@ public class GridManager : MonoBehaviour
         {
             VibrationManager.Vibrate(GameManager.instance.viberateTime);
         }
-        int num = 0;
-        GameObject gameObject = null;
+        int bonus = 0;
+        GameObject praiseText = null;
         switch (_resultRowCol)
         {
             case 1:
-                num += 10;
-                gameObject = GameManager.instance.objectPool.GetTextUIObject("great", GameManager.instance.uiManager.textUiPool);
+                bonus += 10;
+                praiseText = GameManager.instance.objectPool.GetTextUIObject("great", GameManager.instance.uiManager.textUiPool);
                 break;
             case 2:
-                num += 25;
-                gameObject = GameManager.instance.objectPool.GetTextUIObject("perfect", GameManager.instance.uiManager.textUiPool);
+                bonus += 25;
+                praiseText = GameManager.instance.objectPool.GetTextUIObject("perfect", GameManager.instance.uiManager.textUiPool);
                 break;
             case 3:
-                num += 40;
-                gameObject = GameManager.instance.objectPool.GetTextUIObject("amazing", GameManager.instance.uiManager.textUiPool);
+                bonus += 40;
+                praiseText = GameManager.instance.objectPool.GetTextUIObject("amazing", GameManager.instance.uiManager.textUiPool);
                 break;
             case 4:
-                num += 55;
-                gameObject = GameManager.instance.objectPool.GetTextUIObject("awesome", GameManager.instance.uiManager.textUiPool);
+                bonus += 55;
+                praiseText = GameManager.instance.objectPool.GetTextUIObject("awesome", GameManager.instance.uiManager.textUiPool);
                 break;
             case 5:
-                num += 70;
-                gameObject = GameManager.instance.objectPool.GetTextUIObject("wonderful", GameManager.instance.uiManager.textUiPool);
+                bonus += 70;
+                praiseText = GameManager.instance.objectPool.GetTextUIObject("wonderful", GameManager.instance.uiManager.textUiPool);
                 break;
             case 6:
-                num += 85;
+                bonus += 85;
                 break;
             case 7:
-                num += 100;
+                bonus += 100;
                 break;
             case 8:
-                num += 115;
+                bonus += 115;
                 break;
             case 9:
-                num += 130;
+                bonus += 130;
                 break;
         }
         if (_resultRowCol >= 6)
         {
-            gameObject = GameManager.instance.objectPool.GetTextUIObject("fantastic", GameManager.instance.uiManager.textUiPool);
+            praiseText = GameManager.instance.objectPool.GetTextUIObject("fantastic", GameManager.instance.uiManager.textUiPool);
         }
         if (_resultRowCol > 0)
         {
-            gameObject.GetComponent<AutoHide>().AutoHideAfter(GameManager.instance.textEffectTime);
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.transform.position = GameManager.instance.uiManager.textUiPool.position;
-            gameObject.SetActive(value: true);
-            gameObject.GetComponent<TextFx.TextFxUGUI>().AnimationManager.PlayAnimation(0f, 0);
+            praiseText.GetComponent<AutoHide>().AutoHideAfter(GameManager.instance.textEffectTime);
+            praiseText.transform.localScale = Vector3.one;
+            praiseText.transform.position = GameManager.instance.uiManager.textUiPool.position;
+            praiseText.SetActive(value: true);
+            praiseText.GetComponent<TextFx.TextFxUGUI>().AnimationManager.PlayAnimation(0f, 0);
             // isClearEffect stays true until the text effect time runs out.
-            StartCoroutine(ShowTextEffect(gameObject.transform, GameManager.instance.textEffectTime));
+            StartCoroutine(ShowTextEffect(praiseText.transform, GameManager.instance.textEffectTime));
         }
         if (_resultRowCol > 9)
         {
-            num += 150;
+            bonus += 150;
         }
-        return num;
+        return bonus;
     }
 
     private IEnumerator ShowTextEffect(Transform _text, float _time)
@@ -422,35 +422,35 @@ public class GridManager : MonoBehaviour
     /// </summary>
     public List<Vector2> CheckGrid(int[][] _grid)
     {
-        List<int[]> obj = CheckGridColumn(_grid);
-        List<int[]> list = CheckGridRow(_grid);
-        List<int[]> list2 = new List<int[]>();
-        if (obj.Count > 0 && list.Count > 0)
+        List<int[]> columnCells = CheckGridColumn(_grid);
+        List<int[]> rowCells = CheckGridRow(_grid);
+        List<int[]> cells = new List<int[]>();
+        if (columnCells.Count > 0 && rowCells.Count > 0)
         {
-            for (int i = 0; i < obj.Count; i++)
+            for (int i = 0; i < columnCells.Count; i++)
             {
-                int[] cell = obj[i];
-                if (!list.Exists(p => p[0] == cell[0] && p[1] == cell[1]))
+                int[] cell = columnCells[i];
+                if (!rowCells.Exists(p => p[0] == cell[0] && p[1] == cell[1]))
                 {
-                    list.Add(cell);
+                    rowCells.Add(cell);
                 }
             }
-            list2 = list;
+            cells = rowCells;
         }
-        if (obj.Count > 0 && list.Count <= 0)
+        if (columnCells.Count > 0 && rowCells.Count <= 0)
         {
-            list2 = obj;
+            cells = columnCells;
         }
-        if (obj.Count <= 0 && list.Count > 0)
+        if (columnCells.Count <= 0 && rowCells.Count > 0)
         {
-            list2 = list;
+            cells = rowCells;
         }
-        List<Vector2> list3 = new List<Vector2>();
-        for (int j = 0; j < list2.Count; j++)
+        List<Vector2> positions = new List<Vector2>();
+        for (int j = 0; j < cells.Count; j++)
         {
-            list3.Add(new Vector2(list2[j][0], list2[j][1]));
+            positions.Add(new Vector2(cells[j][0], cells[j][1]));
         }
-        return list3;
+        return positions;
     }
 
     /// <summary>
@@ -491,8 +491,8 @@ public class GridManager : MonoBehaviour
         {
             for (int j = 0; j < row; j++)
             {
-                grid_Mid_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).SetDelay(0.05f * (float)(i + j));
-                grid_Lowest_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).SetDelay(0.05f * (float)(i + j));
+                grid_Mid_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).SetDelay(0.05f * (i + j));
+                grid_Lowest_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).SetDelay(0.05f * (i + j));
             }
         }
         yield return new WaitForSeconds(1f);
@@ -508,8 +508,8 @@ public class GridManager : MonoBehaviour
         {
             for (int j = 0; j < row; j++)
             {
-                grid_Mid_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (float)(8 - i + 8 - j));
-                grid_Lowest_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (float)(8 - i + 8 - j));
+                grid_Mid_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (8 - i + 8 - j));
+                grid_Lowest_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1f, 0.5f).SetDelay(0.05f * (8 - i + 8 - j));
             }
         }
     }
@@ -530,10 +530,10 @@ public class GridManager : MonoBehaviour
                 {
                     continue;
                 }
-                Vector2[] array = new Vector2[_block.localPosOfBlockElements.Length];
+                Vector2[] offsets = new Vector2[_block.localPosOfBlockElements.Length];
                 for (int k = 0; k < _block.localPosOfBlockElements.Length; k++)
                 {
-                    array[k] = _block.localPosOfBlockElements[k];
+                    offsets[k] = _block.localPosOfBlockElements[k];
                 }
                 for (int l = 0; l < 4; l++)
                 {
@@ -541,34 +541,34 @@ public class GridManager : MonoBehaviour
                     {
                         break;
                     }
-                    bool flag = true;
-                    int num = 0;
-                    for (int m = 0; m < array.Length; m++)
+                    bool isFree = true;
+                    int freeCount = 0;
+                    for (int m = 0; m < offsets.Length; m++)
                     {
                         if (result)
                         {
                             break;
                         }
-                        int num2 = i + (int)array[m].x - (int)array[0].x;
-                        int num3 = j + (int)array[m].y - (int)array[0].y;
+                        int x = i + (int)offsets[m].x - (int)offsets[0].x;
+                        int y = j + (int)offsets[m].y - (int)offsets[0].y;
                         // Off-board cells are skipped rather than rejected. A fit is only declared
                         // when every element has been counted as empty and on the board.
-                        if (num2 >= column || num3 >= row || num2 < 0 || num3 < 0)
+                        if (x >= column || y >= row || x < 0 || y < 0)
                         {
                             continue;
                         }
-                        if (GetGridValue(num2, num3) == 0 && flag)
+                        if (GetGridValue(x, y) == 0 && isFree)
                         {
-                            num++;
-                            _listAvailble.Add(new Vector2(num2, num3));
+                            freeCount++;
+                            _listAvailble.Add(new Vector2(x, y));
                         }
-                        if (GetGridValue(num2, num3) != 0)
+                        if (GetGridValue(x, y) != 0)
                         {
-                            flag = false;
+                            isFree = false;
                             _listAvailble.Clear();
                             break;
                         }
-                        if (num == array.Length)
+                        if (freeCount == offsets.Length)
                         {
                             if (l == 0)
                             {
@@ -582,16 +582,15 @@ public class GridManager : MonoBehaviour
                             break;
                         }
                     }
-                    if (num != array.Length)
+                    if (freeCount != offsets.Length)
                     {
                         _listAvailble.Clear();
                     }
-                    for (int n = 0; n < array.Length; n++)
+                    for (int n = 0; n < offsets.Length; n++)
                     {
                         // Rotates each offset by a quarter turn, mapping (x, y) to (y, -x). Four
                         // turns bring the block back to its start.
-                        Vector2 vector = new Vector2(array[n].y, array[n].x * -1f);
-                        array[n] = vector;
+                        offsets[n] = new Vector2(offsets[n].y, offsets[n].x * -1f);
                     }
                 }
                 if (result)
@@ -614,9 +613,9 @@ public class GridManager : MonoBehaviour
     /// </summary>
     public bool BlockPosIsRight(Block _block)
     {
-        int num = 0;
+        int freeCount = 0;
         Vector2 id = _block.GetBlockElements()[0].Id;
-        List<Vector2> list = new List<Vector2>();
+        List<Vector2> cells = new List<Vector2>();
         if (!VerifyPosOnGrid(id))
         {
             return false;
@@ -629,25 +628,25 @@ public class GridManager : MonoBehaviour
         {
             for (int i = 0; i < _block.localPosOfBlockElements.Length; i++)
             {
-                Vector2 item = new Vector2(id.x + _block.localPosOfBlockElements[i].x - _block.localPosOfBlockElements[0].x, id.y + _block.localPosOfBlockElements[i].y - _block.localPosOfBlockElements[0].y);
+                Vector2 cell = new Vector2(id.x + _block.localPosOfBlockElements[i].x - _block.localPosOfBlockElements[0].x, id.y + _block.localPosOfBlockElements[i].y - _block.localPosOfBlockElements[0].y);
                 // Offsets that land on the same cell are merged, so a block with repeated offsets
                 // fails the element-count check.
-                if (list.IndexOf(item) < 0)
+                if (cells.IndexOf(cell) < 0)
                 {
-                    list.Add(item);
+                    cells.Add(cell);
                 }
             }
-            if (list.Count == _block.GetBlockElements().Length)
+            if (cells.Count == _block.GetBlockElements().Length)
             {
-                foreach (Vector2 item2 in list)
+                foreach (Vector2 cell in cells)
                 {
-                    if (!VerifyPosOnGrid(item2))
+                    if (!VerifyPosOnGrid(cell))
                     {
                         return false;
                     }
-                    if (GetGridValue((int)item2.x, (int)item2.y) == 0)
+                    if (GetGridValue((int)cell.x, (int)cell.y) == 0)
                     {
-                        num++;
+                        freeCount++;
                     }
                 }
             }
@@ -656,14 +655,14 @@ public class GridManager : MonoBehaviour
                 return false;
             }
         }
-        if (num == _block.GetBlockElements().Length)
+        if (freeCount == _block.GetBlockElements().Length)
         {
-            for (int j = 1; j < list.Count; j++)
+            for (int j = 1; j < cells.Count; j++)
             {
-                Vector2 vector = new Vector2(list[j].x, list[j].y);
-                if (VerifyPosOnGrid(vector))
+                Vector2 cell = new Vector2(cells[j].x, cells[j].y);
+                if (VerifyPosOnGrid(cell))
                 {
-                    _block.GetBlockElements()[j].Id = vector;
+                    _block.GetBlockElements()[j].Id = cell;
                 }
                 else
                 {
@@ -680,7 +679,7 @@ public class GridManager : MonoBehaviour
 
     public bool VerifyPosOnGrid(Vector2 _vt)
     {
-        if (_vt.x >= 0f && _vt.x < (float)column && _vt.y >= 0f && _vt.y < (float)row)
+        if (_vt.x >= 0f && _vt.x < column && _vt.y >= 0f && _vt.y < row)
         {
             return true;
         }
