@@ -83,9 +83,9 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     private void InitSound()
     {
-        int num = PlayerPrefs.GetInt(ConstantKey.SOUND_STATUS, 1);
-        int num2 = PlayerPrefs.GetInt(ConstantKey.MUSIC_STATUS, 1);
-        if (num2 == 1)
+        int soundStatus = PlayerPrefs.GetInt(ConstantKey.SOUND_STATUS, 1);
+        int musicStatus = PlayerPrefs.GetInt(ConstantKey.MUSIC_STATUS, 1);
+        if (musicStatus == 1)
         {
             this.soundBgSource.mute = false;
             if (!this.soundBgSource.isPlaying)
@@ -97,7 +97,7 @@ public class SoundManager : MonoBehaviour
         {
             this.soundBgSource.mute = true;
         }
-        if (num == 1)
+        if (soundStatus == 1)
         {
             this.soundFxSource.mute = false;
         }
