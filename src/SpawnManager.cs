@@ -180,15 +180,15 @@ public class SpawnManager : MonoBehaviour
 
             // Spawn anim
             _block.transform.localScale = Vector3.one * 0.35f;
-            Vector3 localPos = _blScript.GetActuallyCenterPos();
+            Vector3 centerPos = _blScript.GetActuallyCenterPos();
             _block.transform.localScale = Vector3.zero;
-            _block.transform.position = new Vector3(localPos.x, localPos.y - 1, _block.transform.position.z);
+            _block.transform.position = new Vector3(centerPos.x, centerPos.y - 1, _block.transform.position.z);
 
             _block.SetActive(true);
 
             // isOnDock turns true only after the move finishes, and _isSpawning clears when the
             // first scale tween of the three ends.
-            _block.transform.DOMove(localPos, 0.5f).SetDelay(0.2f).OnComplete(() =>
+            _block.transform.DOMove(centerPos, 0.5f).SetDelay(0.2f).OnComplete(() =>
             {
                 _blScript.isOnDock = true;
             });
@@ -215,10 +215,10 @@ public class SpawnManager : MonoBehaviour
             _id = Random.Range(0, BlockArray.Length);
         }  
         
-        return Rute01_Checking(_id);
+        return Rule01_Checking(_id);
     } 
 
-    int Rute01_Checking(int _id)
+    int Rule01_Checking(int _id)
     {
         int id = _id;
         // Applies when spawnCount is a positive multiple of countToStartSpawnByRule_01. The %
@@ -334,12 +334,12 @@ public class SpawnManager : MonoBehaviour
 
             // Spawn anim
             _block.transform.localScale = Vector3.one * 0.35f;
-            Vector3 localPos = _blScript.GetActuallyCenterPos();
-            _block.transform.position = new Vector3(localPos.x, localPos.y - 1, _block.transform.position.z);
+            Vector3 centerPos = _blScript.GetActuallyCenterPos();
+            _block.transform.position = new Vector3(centerPos.x, centerPos.y - 1, _block.transform.position.z);
             _block.transform.localScale = Vector3.zero;
             _block.SetActive(true);
 
-            _block.transform.DOMove(localPos, 0.5f).SetDelay(0.2f).OnComplete(() =>
+            _block.transform.DOMove(centerPos, 0.5f).SetDelay(0.2f).OnComplete(() =>
             {
                 _blScript.isOnDock = true;
             });
