@@ -52,7 +52,7 @@ public class GameManager : MonoBehaviour
     private bool _isHelpShown = false;
     private bool _isTutRotateShown = false;
     private float _helpTimeCount;
-    private int _currentBlockRotateHintRot;
+    private int _rotateHintBlockId;
 
     public enum GameState
     {
@@ -72,7 +72,7 @@ public class GameManager : MonoBehaviour
     /// (0.5625) screen. On a 1080x2400 screen the aspect is 0.45, so the size is 9.6 * 0.5625 /
     /// 0.45 = 12.
     /// </summary>
-    private float _cameraSize = 9.6f * (0.5625f / ((float)Screen.width / (float)Screen.height));
+    private float _cameraSize = 9.6f * (0.5625f / ((float)Screen.width / Screen.height));
     [Space(20f)]
     [Header("VIBERATE")]
     public int viberateTime = 50;
@@ -416,7 +416,7 @@ public class GameManager : MonoBehaviour
     public void HideGhost()
     {
         this._isTutRotateShown = false;
-        this._currentBlockRotateHintRot = -1;
+        this._rotateHintBlockId = -1;
         this._isHelpShown = false;
         this._helpTimeCount = 0;
         // Clearing these lets the next CheckAvailbleSlot show a fresh hint and restarts the
@@ -498,10 +498,9 @@ public class GameManager : MonoBehaviour
                     // HELP RIGHT POSITION
                     if (_isShowHelp && !this._isHelpShown)
                     {
-                        bool isHavePowerType = _block.needRotate;
-                        if(isHavePowerType)
+                        if(_block.needRotate)
                         {
-                            this._currentBlockRotateHintRot = _listBlockId[i];
+                            this._rotateHintBlockId = _listBlockId[i];
                         } 
 
                         BlockOnRightPos(_listPosArray, _block.GetBlockElements()[0].SpriteId);
@@ -688,16 +687,16 @@ public class GameManager : MonoBehaviour
 
             // The rotate hint appears once per hint, after _rot_cap_time seconds, and only if the
             // hinted block still needs rotating. Squares are excluded.
-            if (this._currentBlockRotateHintRot >= 0 && this._helpTimeCount >= _rot_cap_time && spawnManager.PickBlockWithId(this._currentBlockRotateHintRot).GetComponent<Block>().needRotate)
+            if (this._rotateHintBlockId >= 0 && this._helpTimeCount >= _rot_cap_time && spawnManager.PickBlockWithId(this._rotateHintBlockId).GetComponent<Block>().needRotate)
             {
                 this._helpTimeCount = 0;
 
-                GameObject _currentShowBlock = spawnManager.PickBlockWithId(this._currentBlockRotateHintRot).gameObject;
+                GameObject _currentShowBlock = spawnManager.PickBlockWithId(this._rotateHintBlockId).gameObject;
 
                 if (_currentShowBlock.activeSelf && !_currentShowBlock.name.ToLower().Contains("square"))
                 {
                     this._isTutRotateShown = true;
-                    this.uiManager.FadeRotateHint(this._currentBlockRotateHintRot);
+                    this.uiManager.FadeRotateHint(this._rotateHintBlockId);
                 }
 
             }
