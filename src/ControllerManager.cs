@@ -147,14 +147,11 @@ public class ControllerManager : MonoBehaviour
 			firstPosOfpickedBlock = pickedBlock.transform.position;
 			pickedBlock.gameObject.SetActive(true);
 
-			Vector3 getNewPickedBlockPos = new Vector3(GameManager.instance.mainCam.ScreenToWorldPoint(Input.mousePosition).x,
-				  GameManager.instance.mainCam.ScreenToWorldPoint(Input.mousePosition).y, 1);
-			
 			float _animTime = 0.05f;
 
 			// The block grows from its dock scale of 0.35 to full size while it is being dragged.
 			// Its children are drawn at 0.9 so the cells show gaps between them.
-			pickedBlock.DOScale(Vector3.one, _animTime * 1f);
+			pickedBlock.DOScale(Vector3.one, _animTime);
 
 			pickedBlock.GetComponent<Block>().ScaleBlockChild(Vector3.one * 0.9f, _animTime * 0.9f);
 
@@ -502,8 +499,6 @@ public class ControllerManager : MonoBehaviour
 
 	public void shareText()
 	{
-		string _url = PlayerPrefs.GetString(ConstantKey.APP_URL, string.Empty);
-
         // The stored share body is split on '|', and the high score is placed between the first
         // two parts. The body must contain at least one '|', or indexing [1] throws.
         string[] bodyStrings = PlayerPrefs.GetString(ConstantKey.SHARE_BODY, string.Empty).Split('|');

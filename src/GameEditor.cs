@@ -179,7 +179,6 @@ public class GameEditor : MonoBehaviour
         PlayerPrefs.SetString(tutorialGridKey.text, gridValue);
         PlayerPrefs.Save();
 
-        var name = "Assets/Resources/Tutorial_01.txt";
         var nameToWrite = "Assets/Resources/Tutorial_02.txt"; //This is the text file you are going to write.
 
         // Opened in append mode, so each save adds a line rather than replacing the file; it
